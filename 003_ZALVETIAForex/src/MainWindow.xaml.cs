@@ -19,7 +19,6 @@ using mshtml;
 using ZALVETIA.Forex.NavWebBrowser;
 using ZALVETIA.Forex.Controls;
 using ZALVETIA.Forex.Business;
-using CS.PushNews.Models;
 using CS.PushNews.Interface;
 using ZALVETIA.Update.Interface;
 
@@ -407,6 +406,12 @@ namespace ZALVETIA.Forex {
 			about.ShowDialog();
 		}
 
+		private void Options_Click(object sender, RoutedEventArgs e) {
+			Options options = new Options();
+			if (options.ShowDialog() == true)
+				isexit = !dbhelper.CheckCloseToNotifybar();
+		}
+
 		private void VistHost_Click(object sender, RoutedEventArgs e) {
 			Process.Start(syscnfg.DomainName.ToString());
 		}
@@ -414,7 +419,7 @@ namespace ZALVETIA.Forex {
 		private void Update_Click(object sender, RoutedEventArgs e) {
 			FileInfo fi = new FileInfo(AppDomain.CurrentDomain.BaseDirectory + "\\Update\\Update.exe");
 			if (fi.Exists) {
-				Process.Start(fi.FullName);
+				Process.Start(new ProcessStartInfo(fi.FullName) { WorkingDirectory = fi.DirectoryName });
 			} else {
 				MessageBox.Show("更新程序丢失，您可以前往官方网站手动下载最新版本软件！", "更新提示", MessageBoxButton.OK, MessageBoxImage.Asterisk);
 			}

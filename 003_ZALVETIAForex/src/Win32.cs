@@ -24,4 +24,7 @@ internal static class Win32 {
 
 	[DllImport("user32.dll")]
 	internal static extern bool MoveWindow(IntPtr hWnd, int X, int Y, int nWidth, int nHeight, bool bRepaint);
+
+	[DllImport("user32.dll")]
+	internal static extern bool SetForegroundWindow(IntPtr hWnd);
 }

@@ -174,6 +174,8 @@ namespace ZALVETIA.Forex.Controls
             {
                 if (disposing)
                 {
+                    // 释放后不再处理推送
+                    this.Suspend = true;
                     // 显示取消回调
                     this.pushProxy.UnRegist();
 
