@@ -36,15 +36,15 @@ namespace ZALVETIA.Forex.NavWebBrowser
                 Content = WebBrowser
             };
 
-            owner = Window.GetWindow(placementTarget);
-            owner.LocationChanged += (sender, e) => Reposition();
             placementTarget.SizeChanged += (sender, e) => Reposition();
             // 主窗口显示之后才能作为 Owner
-            owner.ContentRendered += (sender, e) =>
+            placementTarget.Loaded += (sender, e) =>
             {
-                form.Owner = owner;
-                if (placementTarget.IsVisible)
+                if (owner == null)
                 {
+                    owner = Window.GetWindow(placementTarget);
+                    owner.LocationChanged += (s, args) => Reposition();
+                    form.Owner = owner;
                     Show();
                 }
             };
