@@ -1,4 +1,4 @@
-// 代替正式的网站：公告页 /SUI/Notice.aspx、新闻页 /news/N.html、更新包 /soft.zip，按 URL 路径送出数据目录 www 下的文件
+// 代替正式的网站：公告页 /SUI/Notice.aspx、新闻页 /news/N.html、策略图 /strategy/*.png、更新包 /soft.zip，按 URL 路径送出数据目录 www 下的文件
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,6 +14,7 @@ namespace ZALVETIA.Server
             { ".aspx", "text/html; charset=utf-8" },
             { ".html", "text/html; charset=utf-8" },
             { ".zip", "application/zip" },
+            { ".png", "image/png" },
         };
 
         public static void Start(string prefix, string root)
