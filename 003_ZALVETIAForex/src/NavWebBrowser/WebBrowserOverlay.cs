@@ -36,6 +36,8 @@ namespace ZALVETIA.Forex.NavWebBrowser
                 Content = WebBrowser
             };
 
+            // 覆盖窗口只随主窗口显示和隐藏，不能单独关闭
+            form.Closing += (sender, e) => e.Cancel = true;
             placementTarget.SizeChanged += (sender, e) => Reposition();
             // 主窗口显示之后才能作为 Owner
             placementTarget.Loaded += (sender, e) =>
