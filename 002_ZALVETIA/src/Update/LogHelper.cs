@@ -23,10 +23,12 @@ namespace ZALVETIA.Update
                 logBuilder.AppendLine(log);
                 logBuilder.AppendLine();
 
-                StreamWriter writer = new StreamWriter(logInfo.FullName, true, Encoding.UTF8);
-                writer.Write(logBuilder);
-                writer.Flush();
-                writer.Close();
+                using (StreamWriter writer = new StreamWriter(logInfo.FullName, true, Encoding.UTF8))
+                {
+                    writer.Write(logBuilder);
+                    writer.Flush();
+                    writer.Close();
+                }
             }
             catch (Exception ex)
             {

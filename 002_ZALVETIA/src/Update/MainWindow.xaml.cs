@@ -345,7 +345,7 @@ namespace ZALVETIA.Update
 
                 url.AppendLine("更新包大小：" + contentLength);
                 stream = myHttpWebResponse.GetResponseStream();
-                localFile = new FileStream("soft.zip", FileMode.Create, FileAccess.Write, FileShare.None);
+                localFile = new FileStream(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "soft.zip"), FileMode.Create, FileAccess.Write, FileShare.None);
 
                 url.AppendLine("检测到新版软件，并开始下载，下载文件为：soft.zip");
                 LogHelper.Log(url.ToString()); 
@@ -380,11 +380,19 @@ namespace ZALVETIA.Update
             ChangeUIInstalling();
             Thread.Sleep(1000);
 
-            System.IO.FileInfo tempSoft = new System.IO.FileInfo("soft.zip");
+            try
+            {
+                System.IO.FileInfo tempSoft = new System.IO.FileInfo(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "soft.zip"));
 
-            // 开始更新软件
-            LogHelper.Log("开始安装新版程序，解压包：" + tempSoft.FullName);
-            UnZip(tempSoft.FullName, tempSoft.Directory.Parent.FullName);
+                // 开始更新软件
+                LogHelper.Log("开始安装新版程序，解压包：" + tempSoft.FullName);
+                UnZip(tempSoft.FullName, tempSoft.Directory.Parent.FullName);
+            }
+            catch (Exception ex)
+            {
+                OnChildThreadException(ex.ToString());
+                Thread.CurrentThread.Abort();
+            }
 
             Thread.Sleep(1000);
             ChangeUIInstalled();
@@ -396,44 +404,47 @@ namespace ZALVETIA.Update
             unZipDestinationDirectory = System.IO.Path.GetFullPath(unZipDestinationDirectory);
             if (!unZipDestinationDirectory.EndsWith("\\")) { unZipDestinationDirectory += "\\"; }
             ICSharpCode.SharpZipLib.Zip.ZipEntry curEntry;
-            ICSharpCode.SharpZipLib.Zip.ZipInputStream zipInputStream = new ICSharpCode.SharpZipLib.Zip.ZipInputStream(System.IO.File.OpenRead(fileToUnZip));
-
-            while ((curEntry = zipInputStream.GetNextEntry()) != null)
+            using (ICSharpCode.SharpZipLib.Zip.ZipInputStream zipInputStream = new ICSharpCode.SharpZipLib.Zip.ZipInputStream(System.IO.File.OpenRead(fileToUnZip)))
             {
-                if (curEntry.Name != String.Empty)
+                while ((curEntry = zipInputStream.GetNextEntry()) != null)
                 {
-                    string fileToCreate = System.IO.Path.GetFullPath(unZipDestinationDirectory + curEntry.Name);
-                    if (!fileToCreate.StartsWith(unZipDestinationDirectory, StringComparison.OrdinalIgnoreCase))
+                    if (curEntry.Name != String.Empty)
                     {
-                        LogHelper.Log("跳过目标目录之外的文件：" + curEntry.Name);
-                        continue;
-                    }
-                    if (!System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(fileToCreate)))
-                    {
-                        LogHelper.Log("创建文件夹：" + System.IO.Path.GetDirectoryName(fileToCreate));
-                        System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(fileToCreate));
-                    }
-                    if (curEntry.IsDirectory == false) //文件夹要单建，不然不能识别空文件夹
-                    {
-                        int size = 2048;
-                        byte[] data = new byte[2048];
-                        System.IO.FileStream streamWriter = System.IO.File.Create(fileToCreate);
-                        LogHelper.Log("更新文件程序：" + fileToCreate);
-                        while (true)
+                        string fileToCreate = System.IO.Path.GetFullPath(unZipDestinationDirectory + curEntry.Name);
+                        if (!fileToCreate.StartsWith(unZipDestinationDirectory, StringComparison.OrdinalIgnoreCase))
                         {
-                            size = zipInputStream.Read(data, 0, data.Length);
-                            if (size > 0)
-                            {
-                                streamWriter.Write(data, 0, size);
-                            }
-                            else
-                                break; //解析完成退出循环
+                            LogHelper.Log("跳过目标目录之外的文件：" + curEntry.Name);
+                            continue;
                         }
-                        streamWriter.Close();
+                        if (!System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(fileToCreate)))
+                        {
+                            LogHelper.Log("创建文件夹：" + System.IO.Path.GetDirectoryName(fileToCreate));
+                            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(fileToCreate));
+                        }
+                        if (curEntry.IsDirectory == false) //文件夹要单建，不然不能识别空文件夹
+                        {
+                            int size = 2048;
+                            byte[] data = new byte[2048];
+                            using (System.IO.FileStream streamWriter = System.IO.File.Create(fileToCreate))
+                            {
+                                LogHelper.Log("更新文件程序：" + fileToCreate);
+                                while (true)
+                                {
+                                    size = zipInputStream.Read(data, 0, data.Length);
+                                    if (size > 0)
+                                    {
+                                        streamWriter.Write(data, 0, size);
+                                    }
+                                    else
+                                        break; //解析完成退出循环
+                                }
+                                streamWriter.Close();
+                            }
+                        }
                     }
                 }
+                zipInputStream.Close();
             }
-            zipInputStream.Close();
             LogHelper.Log("更序安装结束！");
         }
 
@@ -450,7 +461,10 @@ namespace ZALVETIA.Update
             if (!updateInfo.Name.ToLower().Equals("update"))
             {
                 log.AppendLine("检测到更新程序不在Update文件夹下。");
-                MessageBox.Show("对不起，更新程序无法脱离主程序目录运行!", "消息提醒", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                LogHelper.Log(log.ToString());
+                // 提示出错并终止更新，不再安装
+                OnChildThreadException("对不起，更新程序无法脱离主程序目录运行!");
+                Thread.CurrentThread.Abort();
             }
             else
             {
