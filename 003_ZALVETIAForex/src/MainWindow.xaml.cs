@@ -117,8 +117,8 @@ namespace ZALVETIA.Forex {
 						Process.Start(startInfo);
 					}
 				}
-			} catch (Exception ex) {
-				throw ex;
+			} catch (Exception) {
+				// 检查失败（如更新服务不可用）时不提示更新，在后台线程抛出会使整个程序退出
 			} finally {
 				if (channelFactory != null)
 					channelFactory.Abort();
@@ -343,8 +343,8 @@ namespace ZALVETIA.Forex {
 					notifyCahnnelFactory = null;
 
 					dbhelper.DeleteOldCalendars();
-				} catch (Exception ex) {
-					throw ex;
+				} catch (Exception) {
+					// 通道出错（如服务已断开）时照常退出
 				}
 				Environment.Exit(0);
 			}

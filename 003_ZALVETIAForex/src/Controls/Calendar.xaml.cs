@@ -168,17 +168,14 @@ namespace ZALVETIA.Forex.Controls
                     }
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                // Once disposed, the channel is aborted and calls fail. The thread then ends
-                // without surfacing the error. Before disposal the error is rethrown.
+                // Once disposed, the channel is aborted and calls fail. Any failure, such as an
+                // unreachable service, ends the thread without surfacing the error: rethrown on
+                // this thread it would end the whole program. The control keeps what it shows.
                 if (disposed)
                 {
                     Thread.CurrentThread.Abort();
-                }
-                else
-                {
-                    throw e;
                 }
             }
         }
@@ -351,7 +348,7 @@ namespace ZALVETIA.Forex.Controls
                     ItemsSource = null;
                     this.sqliteHelp = null;
                     // Failures while unsubscribing or closing the channel are ignored, so disposal
-                    // still finishes and sets the flag.
+                    // still finishes, aborts the channel factory and sets the flag.
                     try
                     {
                         pushProxy.UnRegist();
@@ -362,6 +359,10 @@ namespace ZALVETIA.Forex.Controls
                     }
                     catch (Exception ex)
                     {
+                        if (this.channelFactory != null)
+                        {
+                            this.channelFactory.Abort();
+                        }
                     }
                 }
                 disposed = true;

@@ -176,8 +176,14 @@ namespace ZALVETIA.Forex.Controls
                 {
                     // 释放后不再处理推送
                     this.Suspend = true;
-                    // 显示取消回调
-                    this.pushProxy.UnRegist();
+                    // 显示取消回调，通道出错（如服务已断开）时照常释放
+                    try
+                    {
+                        this.pushProxy.UnRegist();
+                    }
+                    catch (Exception)
+                    {
+                    }
 
                     this.pushProxy = null;
                     this.callback = null;

@@ -81,17 +81,14 @@ namespace ZALVETIA.Forex.Controls
                                 this.gridNews.Visibility = System.Windows.Visibility.Visible;
                             }));
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                // Dispose aborts this thread and the channel, so failures after it are expected
-                // and end the thread instead of being rethrown.
+                // Dispose aborts this thread and the channel, so failures after it are expected.
+                // Any failure, such as an unreachable service, ends the thread: rethrown on this
+                // thread it would end the whole program. Before Dispose the wait sign stays.
                 if (this.disposed)
                 {
                     System.Threading.Thread.CurrentThread.Abort();
-                }
-                else
-                {
-                    throw ex;
                 }
             }
         }
@@ -124,7 +121,7 @@ namespace ZALVETIA.Forex.Controls
                     this.ItemSource.Clear();
                     this.ItemSource = null;
                     // Channel errors during teardown are swallowed so a failed connection does not
-                    // make Dispose throw.
+                    // make Dispose throw; the channel factory is aborted all the same.
                     try
                     {
                         this.pushProxy.UnRegist();
@@ -135,6 +132,10 @@ namespace ZALVETIA.Forex.Controls
                     }
                     catch (Exception)
                     {
+                        if (this.channelFactory != null)
+                        {
+                            this.channelFactory.Abort();
+                        }
                     }
 
                 }

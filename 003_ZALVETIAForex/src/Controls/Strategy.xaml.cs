@@ -36,6 +36,10 @@ namespace ZALVETIA.Forex.Controls
                     svStrategy.Visibility = Visibility.Visible;
                 }));
             }
+            catch (Exception)
+            {
+                // 服务不可用时保留等待图标；在后台线程抛出会使整个程序退出
+            }
             finally
             {
                 if (channelFactory != null)
