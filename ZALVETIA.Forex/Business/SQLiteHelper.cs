@@ -14,7 +14,7 @@ namespace ZALVETIA.Forex.Business
         /// Every read builds a new, unopened connection to sysconfig.db3 in the application folder.
         /// Each caller opens it and disposes it through using.
         /// </summary>
-        SQLiteConnection  ConnectionString
+        SQLiteConnection  Connection
         {
             get {
                 var strdirectory = AppDomain.CurrentDomain.BaseDirectory;
@@ -34,7 +34,7 @@ namespace ZALVETIA.Forex.Business
         private object ExecuteScalar(string strSql, SQLiteParameter[] sqlParms = null)
         {
             
-            using (var conn=ConnectionString)
+            using (var conn=Connection)
             {
                 using (var cmd = conn.CreateCommand())
                 {
@@ -70,7 +70,7 @@ namespace ZALVETIA.Forex.Business
 
         internal bool InsertToCalendar(int cid, DateTime publishTime, string country,string cpiname,int status)
         {
-            using (var conn = ConnectionString)
+            using (var conn = Connection)
             {
                 using (var cmd = conn.CreateCommand())
                 {
@@ -97,7 +97,7 @@ namespace ZALVETIA.Forex.Business
 
         internal bool CheckHasCalendar(int cid)
         {
-            using (var conn = ConnectionString)
+            using (var conn = Connection)
             {
                 using (var cmd = conn.CreateCommand())
                 {
@@ -117,9 +117,9 @@ namespace ZALVETIA.Forex.Business
                 }
             }
         }
-        internal bool DeleteClendar(int cid)
+        internal bool DeleteCalendar(int cid)
         {
-            using (var conn = ConnectionString )
+            using (var conn = Connection )
             {
                 using (var cmd = conn.CreateCommand ())
                 {
@@ -141,7 +141,7 @@ namespace ZALVETIA.Forex.Business
         }
         internal void UpdateCalendarStatus(int cid,int status)
         {
-            using (var conn=ConnectionString )
+            using (var conn=Connection )
             {
                 try
                 {
@@ -165,7 +165,7 @@ namespace ZALVETIA.Forex.Business
 
         internal DataTable GetWaitAlertCalendar()
         {
-            using (var conn = ConnectionString)
+            using (var conn = Connection)
             {
                 try
                 {
@@ -197,7 +197,7 @@ namespace ZALVETIA.Forex.Business
         }
         internal void DeleteOldCalendars()
         {
-            using (var conn = ConnectionString)
+            using (var conn = Connection)
             {
                 try
                 {
@@ -225,7 +225,7 @@ namespace ZALVETIA.Forex.Business
         }
         public void SaveCloseToNotifybar(bool? result)
         {
-            using (var conn=ConnectionString )
+            using (var conn=Connection )
             {
                 using (var cmd = conn.CreateCommand() )
                 {
@@ -269,7 +269,7 @@ namespace ZALVETIA.Forex.Business
         }
         public void SaveNotifybarAlert(bool? result)
         {
-            using (var conn=ConnectionString)
+            using (var conn=Connection)
             {
                 using (var cmd = conn.CreateCommand())
                 {

@@ -320,7 +320,7 @@ namespace ZALVETIA.Forex.Controls
             {
                 if (sqliteHelp.CheckHasCalendar(tagId))
                 {
-                    sqliteHelp.DeleteClendar(tagId);
+                    sqliteHelp.DeleteCalendar(tagId);
                 }
             }
         }

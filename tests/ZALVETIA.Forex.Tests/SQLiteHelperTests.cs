@@ -40,9 +40,9 @@ namespace ZALVETIA.Forex.Tests
             Assert.True(helper.CheckHasCalendar(7));
             Assert.Equal(1L, Execute("select count(0) from Calendar"));
 
-            Assert.True(helper.DeleteClendar(7));
+            Assert.True(helper.DeleteCalendar(7));
             Assert.False(helper.CheckHasCalendar(7));
-            Assert.False(helper.DeleteClendar(7));
+            Assert.False(helper.DeleteCalendar(7));
         }
 
         [Fact]
