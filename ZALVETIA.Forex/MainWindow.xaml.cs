@@ -36,13 +36,13 @@ namespace ZALVETIA.Forex {
 		private bool isnotify = false;
 
 		private SQLiteHelper dbhelper;
-		private SysConfig syscnfg;
+		private SysConfig sysConfig;
 		private IPublisher notifyProxy;
 		private NotifyNewsCallBack notifyCallback;
 
-		private DuplexChannelFactory<IPublisher> notifyCahnnelFactory;
+		private DuplexChannelFactory<IPublisher> notifyChannelFactory;
 
-		private WebBrowserOverlay webBrowserLay;
+		private WebBrowserOverlay webBrowserOverlay;
 
 		public MainWindow() {
 			InitializeComponent();
@@ -56,8 +56,8 @@ namespace ZALVETIA.Forex {
 			RegistNotifyNews();
 			RegistNotice();
 
-			syscnfg = new SysConfig();
-			Title = syscnfg.Name1st;
+			sysConfig = new SysConfig();
+			Title = sysConfig.Name1st;
 			new Thread(CheckHasNewSoft) { IsBackground = true, Priority = ThreadPriority.Normal }.Start();
 
 			dbhelper = new SQLiteHelper();
@@ -108,9 +108,9 @@ namespace ZALVETIA.Forex {
 
 					channelFactory = new ChannelFactory<IUpdate>("CheckUpdate");
 					IUpdate proxy = channelFactory.CreateChannel();
-					bool flag = proxy.CheckNewProduct(primaryVersion);
+					bool hasNewProduct = proxy.CheckNewProduct(primaryVersion);
 					//发现有新版本
-					if (flag && MessageBox.Show("检测到有新版本的软件，该程序将自动为您更新！", "更新提示", MessageBoxButton.OK, MessageBoxImage.Asterisk) == MessageBoxResult.OK) {
+					if (hasNewProduct && MessageBox.Show("检测到有新版本的软件，该程序将自动为您更新！", "更新提示", MessageBoxButton.OK, MessageBoxImage.Asterisk) == MessageBoxResult.OK) {
 						System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo();
 						startInfo.FileName = fi.FullName;
 						startInfo.WorkingDirectory = fi.DirectoryName;
@@ -138,11 +138,11 @@ namespace ZALVETIA.Forex {
 					DataTable dt = dbhelper.GetWaitAlertCalendar();
 					foreach (DataRow dr in dt.Rows) {
 						int cid = Convert.ToInt32(dr["CID"]);
-						DateTime datetimetemp = Convert.ToDateTime(dr["PublishTime"]);
+						DateTime publishTime = Convert.ToDateTime(dr["PublishTime"]);
 						string country = dr["Country"].ToString();
 						string cpi = dr["CPIName"].ToString();
 
-						string tipText = string.Format("{0}将要公布{1}{2}数据。", datetimetemp.ToString("HH点mm分"), country, cpi);
+						string tipText = string.Format("{0}将要公布{1}{2}数据。", publishTime.ToString("HH点mm分"), country, cpi);
 						Dispatcher.Invoke(DispatcherPriority.SystemIdle, (Action)(
 							delegate {
 								this.NotifyIcon.BalloonTipTitle = tipTitle;
@@ -164,8 +164,8 @@ namespace ZALVETIA.Forex {
 		private void RegistNotifyNews() {
 			try {
 				notifyCallback = new NotifyNewsCallBack(this, isnotify);
-				notifyCahnnelFactory = new DuplexChannelFactory<IPublisher>(new InstanceContext(notifyCallback), "NotifyNewsSubscriber");
-				notifyProxy = notifyCahnnelFactory.CreateChannel();
+				notifyChannelFactory = new DuplexChannelFactory<IPublisher>(new InstanceContext(notifyCallback), "NotifyNewsSubscriber");
+				notifyProxy = notifyChannelFactory.CreateChannel();
 				notifyProxy.Regist();
 			} catch (Exception ex) {
 				throw ex;
@@ -305,7 +305,7 @@ namespace ZALVETIA.Forex {
 
 		private void HideRightPanel_MouseDown(object sender, MouseButtonEventArgs e) {
 			if (divNotice.Visibility == Visibility.Visible) {
-				webBrowserLay.Hide();
+				webBrowserOverlay.Hide();
 				divNotice.Visibility = Visibility.Collapsed;
 				divContainer.Margin = new Thickness(0);
 				Width -= 174;
@@ -317,7 +317,7 @@ namespace ZALVETIA.Forex {
 					divNotice.Visibility = Visibility.Visible;
 					Width += 174;
 					btnNoticeSwitch.Source = new BitmapImage(new Uri("Images/notice_close.png", UriKind.Relative));
-					webBrowserLay.Show();
+					webBrowserOverlay.Show();
 				}
 			}
 		}
@@ -330,7 +330,7 @@ namespace ZALVETIA.Forex {
 			if (isexit == false) {
 				args.Cancel = true;
 				Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new DispatcherOperationCallback((obj) => {
-					webBrowserLay.Hide();
+					webBrowserOverlay.Hide();
 					this.Hide();
 					return null;
 				}), null);
@@ -339,8 +339,8 @@ namespace ZALVETIA.Forex {
 					notifyProxy.UnRegist();
 					notifyProxy = null;
 					notifyCallback = null;
-					notifyCahnnelFactory.Abort();
-					notifyCahnnelFactory = null;
+					notifyChannelFactory.Abort();
+					notifyChannelFactory = null;
 
 					dbhelper.DeleteOldCalendars();
 				} catch (Exception) {
@@ -355,8 +355,8 @@ namespace ZALVETIA.Forex {
 		/// </summary>
 		private void RegistNotice() {
 			string host = ConfigurationManager.AppSettings["Host"];
-			webBrowserLay = new WebBrowserOverlay(wbNoticeBorder, 0, 0);
-			WebBrowser wb = webBrowserLay.WebBrowser;
+			webBrowserOverlay = new WebBrowserOverlay(wbNoticeBorder, 0, 0);
+			WebBrowser wb = webBrowserOverlay.WebBrowser;
 			//显示动态公告
 			wb.Navigate(string.Format("{0}/SUI/Notice.aspx", host));
 			wb.LoadCompleted += new LoadCompletedEventHandler(wb_LoadCompleted);
@@ -374,14 +374,14 @@ namespace ZALVETIA.Forex {
 		private void NotifyIcon_DoubleClick(object sender, MouseButtonEventArgs e) {
 			if (e.ChangedButton == MouseButton.Left) {
 				if (this.IsVisible) {
-					webBrowserLay.Hide();
+					webBrowserOverlay.Hide();
 					this.Hide();
 				} else {
 					this.Show();
 					if (divNotice.Visibility == Visibility.Visible) {
-						webBrowserLay.Show();
+						webBrowserOverlay.Show();
 					} else {
-						webBrowserLay.Hide();
+						webBrowserOverlay.Hide();
 					}
 					this.Activate();
 				}
@@ -391,7 +391,7 @@ namespace ZALVETIA.Forex {
 		private void NotifyIconOpen_Click(object sender, RoutedEventArgs e) {
 			this.Show();
 			if (divNotice.Visibility == Visibility.Visible) {
-				webBrowserLay.Show();
+				webBrowserOverlay.Show();
 			}
 			this.Activate();
 		}
@@ -412,8 +412,8 @@ namespace ZALVETIA.Forex {
 				isexit = !dbhelper.CheckCloseToNotifybar();
 		}
 
-		private void VistHost_Click(object sender, RoutedEventArgs e) {
-			Process.Start(syscnfg.DomainName.ToString());
+		private void VisitHost_Click(object sender, RoutedEventArgs e) {
+			Process.Start(sysConfig.DomainName);
 		}
 
 		private void Update_Click(object sender, RoutedEventArgs e) {

@@ -136,7 +136,7 @@ namespace ZALVETIA.Forex.Controls
                     {
                         Dispatcher.Invoke(DispatcherPriority.SystemIdle, (Action)(() =>
                         {
-                            ShowWaring();
+                            ShowWarning();
                         }));
                     }
 
@@ -155,7 +155,7 @@ namespace ZALVETIA.Forex.Controls
                             }
                             else
                             {
-                                ShowWaring();
+                                ShowWarning();
                             }
                         }));
                     }
@@ -163,7 +163,7 @@ namespace ZALVETIA.Forex.Controls
                     {
                         Dispatcher.Invoke(DispatcherPriority.SystemIdle, (Action)(() =>
                         {
-                            ShowWaring();
+                            ShowWarning();
                         }));
                     }
                 }
@@ -184,20 +184,20 @@ namespace ZALVETIA.Forex.Controls
         private void ShowWaiting()
         {
             datagrid.Visibility = Visibility.Collapsed;
-            txtwaring.Visibility = Visibility.Collapsed;
+            txtwarning.Visibility = Visibility.Collapsed;
             gifwaiting.Visibility = Visibility.Visible;
         }
         private void ShowDataGrid()
         {
             datagrid.Visibility = Visibility.Visible;
-            txtwaring.Visibility = Visibility.Collapsed;
+            txtwarning.Visibility = Visibility.Collapsed;
             gifwaiting.Visibility = Visibility.Collapsed;
         }
-        private void ShowWaring()
+        private void ShowWarning()
         {
             datagrid.Visibility = Visibility.Collapsed;
             gifwaiting.Visibility = Visibility.Collapsed;
-            txtwaring.Visibility = Visibility.Visible;
+            txtwarning.Visibility = Visibility.Visible;
         }
         #endregion
 
@@ -232,8 +232,7 @@ namespace ZALVETIA.Forex.Controls
                 // current time. For example, on Wednesday (3), clicking cvs_xq5 gives today + 2
                 // days. On Sunday (0), clicking cvs_xq1 gives tomorrow.
                 int dayofweek = Convert.ToInt32(canvasSender.Name.Substring(canvasSender.Name.Length - 1));
-                DateTime dt;
-                dt = DateTime.Now.AddDays(dayofweek - (int)DateTime.Now.DayOfWeek);
+                DateTime dt = DateTime.Now.AddDays(dayofweek - (int)DateTime.Now.DayOfWeek);
                 // Stops the running load so an earlier day's results cannot arrive after the newly
                 // chosen day's.
                 threadRegist.Abort();
@@ -247,9 +246,9 @@ namespace ZALVETIA.Forex.Controls
 
         private void datagrid_SelectedCellsChanged(object sender, SelectedCellsChangedEventArgs e)
         {
-            DataGrid dataGrideSender = (DataGrid)sender;
+            DataGrid dataGridSender = (DataGrid)sender;
             // Clears the selection straight away, so rows never look selected.
-            dataGrideSender.SelectedIndex = -1;
+            dataGridSender.SelectedIndex = -1;
         }
 
         private void listbox_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -357,7 +356,7 @@ namespace ZALVETIA.Forex.Controls
                         this.channelFactory.Abort();
                         this.channelFactory = null; 
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
                         if (this.channelFactory != null)
                         {

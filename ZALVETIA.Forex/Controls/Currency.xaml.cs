@@ -40,7 +40,7 @@ namespace ZALVETIA.Forex.Controls
             this.channelFactory = new DuplexChannelFactory<IPublisher>(new InstanceContext(this.callback), "CurrencySubscriber");
             this.pushProxy = this.channelFactory.CreateChannel();
 
-            this.SetActiveWeek("cvs_zp");
+            this.SetActiveTab("cvs_zp");
             GetCurrencys("zp");
             this.Suspend = false;
             // Registration comes last, after the grid holds the direct rates and Suspend is false.
@@ -74,8 +74,8 @@ namespace ZALVETIA.Forex.Controls
 
             try
             {
-               IList<CurrencyPriceMsg> mileages = this.pushProxy.GetCurrencys();
-               callback.AppendToItemsSource(this.ItemsSource, mileages, type);
+               IList<CurrencyPriceMsg> currencys = this.pushProxy.GetCurrencys();
+               callback.AppendToItemsSource(this.ItemsSource, currencys, type);
             }
             catch (Exception ex)
             {
@@ -105,21 +105,21 @@ namespace ZALVETIA.Forex.Controls
                 // Any canvas other than cvs_zp loads cross rates.
                 if (canvas.Name.Equals("cvs_zp"))
                 {
-                    this.ClearActiveWeek("cvs_jxp");
-                    this.SetActiveWeek(canvas.Name);
+                    this.ClearActiveTab("cvs_jxp");
+                    this.SetActiveTab(canvas.Name);
                     GetCurrencys("zp");
                 }
                 else
                 {
-                    this.ClearActiveWeek("cvs_zp");
-                    this.SetActiveWeek(canvas.Name);
+                    this.ClearActiveTab("cvs_zp");
+                    this.SetActiveTab(canvas.Name);
                     GetCurrencys("jxp");
                 }
                 this.Suspend = false;
             }            
         }
 
-        private void SetActiveWeek(string name)
+        private void SetActiveTab(string name)
         {
             Canvas cvs = (Canvas)this.main_cvs.FindName(name);
             // Relies on the XAML child order: the Path must be the first child and the TextBlock
@@ -138,7 +138,7 @@ namespace ZALVETIA.Forex.Controls
             cvs.Tag = "Active";
         }
 
-        private void ClearActiveWeek(string name)
+        private void ClearActiveTab(string name)
         {
             Canvas cvs = (Canvas)this.main_cvs.FindName(name);
             System.Windows.Shapes.Path p = (System.Windows.Shapes.Path)VisualTreeHelper.GetChild(cvs, 0);
