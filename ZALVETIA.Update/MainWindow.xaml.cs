@@ -93,7 +93,7 @@ namespace ZALVETIA.Update
         }
         #endregion
 
-        bool WIN_CANCLOSE = false;
+        bool canClose = false;
 
         #region UI事件
         /// <summary>
@@ -103,7 +103,7 @@ namespace ZALVETIA.Update
         /// <param name="e"></param>
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            this.WIN_CANCLOSE = false;
+            this.canClose = false;
             btnCancel.IsEnabled = false;
             ExitDisabled();
 
@@ -126,17 +126,17 @@ namespace ZALVETIA.Update
         //启用强制关闭
         private void ExitEnabled()
         {
-            this.WIN_CANCLOSE = true;
+            this.canClose = true;
             IntPtr hwnd = new WindowInteropHelper(this).Handle;
             if (hwnd != IntPtr.Zero)
             {
-                EnableMenuItem(GetSystemMenu(hwnd, 0), SC_CLOSE, 0);
+                EnableMenuItem(GetSystemMenu(hwnd, 0), SC_CLOSE, MF_BYCOMMAND);
             }
         }
         //禁用强制关闭
         private void ExitDisabled()
         {
-            this.WIN_CANCLOSE = false;
+            this.canClose = false;
             IntPtr hwnd = new WindowInteropHelper(this).Handle;
             if (hwnd != IntPtr.Zero)
             {
@@ -149,7 +149,7 @@ namespace ZALVETIA.Update
         /// <param name="e"></param>
         protected override void OnClosing(CancelEventArgs e)
         {
-            if (this.WIN_CANCLOSE)
+            if (this.canClose)
             {
                 base.OnClosing(e);
             }
@@ -161,7 +161,7 @@ namespace ZALVETIA.Update
 
         #region Change UI
 
-        private void ChangeUIHasNaNProduct()
+        private void ChangeUIHasNoNewProduct()
         {
             this.Dispatcher.Invoke(DispatcherPriority.SystemIdle, new Action(
                 delegate
@@ -251,8 +251,8 @@ namespace ZALVETIA.Update
         private void CheckNewProduct()
         {
             LogHelper.Log("开始检查软件更新：No.2-->");
-            bool HAS_NEW_PRODUCT = false;
-            string updateDir = string.Empty;
+            bool hasNewProduct = false;
+            string mainSoftDir = string.Empty;
             string mainSoftName = string.Empty;
             string mainSoftFile = string.Empty;
             string mainSoftVersion = string.Empty;
@@ -260,12 +260,12 @@ namespace ZALVETIA.Update
             try
             {
                 mainSoftName = ConfigurationManager.AppSettings["MainSoft"];
-                updateDir = new System.IO.DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent.FullName;
+                mainSoftDir = new System.IO.DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent.FullName;
 
-                mainSoftFile = updateDir + "\\" + mainSoftName;
+                mainSoftFile = mainSoftDir + "\\" + mainSoftName;
                 StringBuilder mainInfo = new StringBuilder();
                 mainInfo.AppendLine("主程序名：" + mainSoftName);
-                mainInfo.AppendLine("主程序目录：" + updateDir);
+                mainInfo.AppendLine("主程序目录：" + mainSoftDir);
                 mainInfo.AppendLine("主程序路径：" + mainSoftFile);
 
                 // 2012-11-20 更新为主程序文件的版本
@@ -287,8 +287,8 @@ namespace ZALVETIA.Update
             {
                 factory = new System.ServiceModel.ChannelFactory<Interface.IUpdate>("CheckUpdate");
                 Interface.IUpdate instance = factory.CreateChannel();
-                HAS_NEW_PRODUCT = instance.CheckNewProduct(mainSoftVersion);
-                LogHelper.Log("检测是否有新版本发布，检测结果：" + HAS_NEW_PRODUCT);
+                hasNewProduct = instance.CheckNewProduct(mainSoftVersion);
+                LogHelper.Log("检测是否有新版本发布，检测结果：" + hasNewProduct);
             }
             catch (Exception ex)
             {
@@ -304,7 +304,7 @@ namespace ZALVETIA.Update
             }
 
             //安装新产品
-            if (HAS_NEW_PRODUCT)
+            if (hasNewProduct)
             {
                 ChangeUIHasNewProduct();
                 //下载产品
@@ -317,7 +317,7 @@ namespace ZALVETIA.Update
             else
             {
                 //显示UI提示
-                ChangeUIHasNaNProduct();
+                ChangeUIHasNoNewProduct();
             }
         }
         //2、下载新产品
@@ -332,23 +332,23 @@ namespace ZALVETIA.Update
                 long contentLength = 0, downLength = 0;
 
                 // 优先读取软件更新地址
-                string filePathName = ConfigurationManager.AppSettings["UpdateUrl"].ToString();
-                StringBuilder url = new StringBuilder();
-                url.AppendLine("软件下载地址：" + filePathName);
+                string updateUrl = ConfigurationManager.AppSettings["UpdateUrl"];
+                StringBuilder log = new StringBuilder();
+                log.AppendLine("软件下载地址：" + updateUrl);
 
-                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(filePathName);
+                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(updateUrl);
                 myHttpWebResponse = (HttpWebResponse)request.GetResponse();
                 contentLength = myHttpWebResponse.ContentLength;
 
                 //显示初始的UI
                 ChangeUIDownloading(0, contentLength);
 
-                url.AppendLine("更新包大小：" + contentLength);
+                log.AppendLine("更新包大小：" + contentLength);
                 stream = myHttpWebResponse.GetResponseStream();
                 localFile = new FileStream(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "soft.zip"), FileMode.Create, FileAccess.Write, FileShare.None);
 
-                url.AppendLine("检测到新版软件，并开始下载，下载文件为：soft.zip");
-                LogHelper.Log(url.ToString()); 
+                log.AppendLine("检测到新版软件，并开始下载，下载文件为：soft.zip");
+                LogHelper.Log(log.ToString()); 
 
                 int bytesRead = 0;
                 int bufferSize = 1024 * 10;
